@@ -8,6 +8,7 @@ using System.Linq;
 using System.Transactions;
 using IxviTra.Adapter.ReceiveToSIModel;
 using SI.Common;
+using SI.Common.Expand;
 namespace IxviTra.Adapter.BizComponent.RAS
 {
     /// <summary>
