@@ -25,8 +25,8 @@ namespace IL.Common
             return Environment.GetEnvironmentVariable(Setting) ?? DefaultConnection;
         }
 
-        // M/d/yyyy H:mm:ss with an optional AM/PM, the text that SQL Server reads by default.
-        // (the space before AM/PM may be any space, as ICU gives a narrow one).
+        // M/d/yyyy H:mm:ss with an optional AM/PM, the text that SQL Server reads by default. The
+        // space before AM/PM may be any space, as ICU gives a narrow one.
         private const string UsDate = @"(\d{1,2})/(\d{1,2})/(\d{4}) (\d{1,2}):(\d{2}):(\d{2})(?:\s?([AP])M)?";
 
         public static string Translate(string sql)
