@@ -35,10 +35,18 @@ namespace NHapi.Base.Model
         /// </summary>
         internal static T At<T>(string[][] components, int position) where T : Hl7Primitive, new()
         {
-            string[] component = position <= components.Length ? components[position - 1] : new string[0];
+            string[] component = Component(components, position);
             T primitive = new T();
             primitive.Value = component.Length == 0 || component[0].Length == 0 ? null : component[0];
             return primitive;
+        }
+
+        /// <summary>
+        /// The subcomponents of the component at a 1-based position; none when it isn't there.
+        /// </summary>
+        internal static string[] Component(string[][] components, int position)
+        {
+            return position <= components.Length ? components[position - 1] : new string[0];
         }
     }
 
@@ -61,8 +69,7 @@ namespace NHapi.Base.Model
         /// </summary>
         protected string[][] Subcomponents(int position)
         {
-            string[] component = position <= _components.Length ? _components[position - 1] : new string[0];
-            return component.Select(s => new[] { s }).ToArray();
+            return Hl7Primitive.Component(_components, position).Select(s => new[] { s }).ToArray();
         }
     }
 
