@@ -234,7 +234,7 @@ namespace NHapi.Model.V24.Segment
 
     public class RXA : Hl7Segment
     {
-        public NM GiveSubIDCounter { get { return At<NM>(2); } }
+        public NM GiveSubIDCounter { get { return At<NM>(1); } }
 
         public TS DateTimeStartOfAdministration { get { return new TS(Rep(3, 0)); } }
 

@@ -9,7 +9,7 @@ namespace Tests
     public class MedicationTests : DbTest
     {
         private const string Orc = "ORC|NW|I1|||||||||||^^^^^^^^W5";
-        private const string Rxa = "RXA|0|101|20261214091500||D01^Saline|250||||N1^Li^Na~N2^Zhang^Wei";
+        private const string Rxa = "RXA|101|1|20261214091500||D01^Saline|250||||N1^Li^Na~N2^Zhang^Wei";
 
         public MedicationTests()
         {
@@ -106,7 +106,7 @@ namespace Tests
 
         [Theory]
         [InlineData("ORC|NW|I9|||||||||||^^^^^^^^W5", Rxa, typeof(ArgumentNullException))]
-        [InlineData(Orc, "RXA|0|999|20261214091500||D01^Saline|250||||N1^Li^Na", typeof(Exception))]
+        [InlineData(Orc, "RXA|999|1|20261214091500||D01^Saline|250||||N1^Li^Na", typeof(Exception))]
         public void UnknownItemOrRecordWritesNothing(string orc, string rxa, Type error)
         {
             Assert.Throws(error, () => Process(Msh, orc, rxa));
