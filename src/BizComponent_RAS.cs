@@ -81,9 +81,9 @@ namespace IxviTra.Adapter.BizComponent.RAS
                     execEntity.ExecuteUserName2 = execUserName2;                       
                     execEntity.MepID = agentId;
                     execEntity.ExecTagId = execTagId;
-                    execEntity.ExecTagName = execUserName2;
+                    execEntity.ExecTagName = execTagId;
                     // Status is "1" (normal) when no refusal reason text came, else "2"
-                    // (abnormal); the refusal text itself is kept as ExecTagId.
+                    // (abnormal); the refusal text itself is kept as ExecTagId and ExecTagName.
                     execEntity.ExecStatus = string.IsNullOrEmpty(execTagId) ? "1" : "2"; //状态（1：正常，2：异常）
                     execEntity.ExecLoc = orgnizationId;
                     execEntity.OrderNo = DataFactory.GetOrderNoByItemNo(execEntity.ItemNo);

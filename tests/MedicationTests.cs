@@ -48,7 +48,7 @@ namespace Tests
 
             Process(Msh, Orc, Rxa + "||||||||^Patient refused");
 
-            Assert.Equal(new[] { "2|Patient refused", "2|Patient refused" }, Rows("SELECT ExecStatus, ExecTagId FROM MedExpanItem"));
+            Assert.Equal(new[] { "2|Patient refused|Patient refused", "2|Patient refused|Patient refused" }, Rows("SELECT ExecStatus, ExecTagId, ExecTagName FROM MedExpanItem"));
             Assert.Equal(new[] { "I1|18|12", "I2|15|D" }, Rows("SELECT ItemNo, OrderStatus, TreatStatus FROM MedItem ORDER BY ItemNo"));
         }
 
