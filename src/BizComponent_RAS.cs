@@ -24,7 +24,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
         {
             // Only RAS_O17 messages are handled, and only the first ORDER group is read. Any other
             // message type makes rasMsg null, and the next line throws.
-            RAS_O17 rasMsg = m as RAS_O17; ;
+            RAS_O17 rasMsg = m as RAS_O17;
             ORC orc=rasMsg.GetORDER(0).ORC;
 
             string itemNo = orc.PlacerOrderNumber.EntityIdentifier.Value;

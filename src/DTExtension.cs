@@ -21,7 +21,6 @@ namespace IxviTra.Adapter.BizComponent.RAS
             // Returns an empty list when the table has no rows. A property with no matching column
             // keeps its default value.
             List<T> list = new List<T>();
-            Type type = typeof(T);
             var properties = new List<PropertyInfo>(typeof(T).GetProperties());
             foreach (DataRow dr in dt.Rows)
             {

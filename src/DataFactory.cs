@@ -761,7 +761,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
                 query.ParamByName("Gestation").SetInt16(model.TimeOfPreg > 0 ? 1 : 0);
                 query.ParamByName("TimeOfPreg").SetInt16(model.TimeOfPreg);
                 query.ParamByName("HeartRate").SetInt16(model.HeartRate);
-                int rowInsert = query.ExecuteNonQuery();
+                query.ExecuteNonQuery();
             }
         }
 

@@ -552,9 +552,8 @@ namespace IxviTra.Adapter.BizComponent.RAS
 
                 // The second pass adds material codes that have no matching order charge. In that
                 // case itemChargeRow is null.
-                foreach (DataRow row in expandItemCharteRows)
+                foreach (DataRow expandItemCharteRow in expandItemCharteRows)
                 {
-                    var expandItemCharteRow = row;
                     var itemChageCode = StrHelepr.Obj2StrTrim(expandItemCharteRow["FeeItemCode"]);
                     if (!itemCodeList.Contains(itemChageCode))
                     {
