@@ -88,7 +88,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
                 if (meds.Any())
                 {
                     // The steps run in a fixed order for each item: expand item, expand order,
-                    // order, order item, then charges. SaveExpandItmeCharge reads the ExecuteTime
+                    // order, order item, then charges. SaveExpandItemCharge reads the ExecuteTime
                     // that the first step has just written.
                     foreach (var med in meds)
                     {
@@ -104,7 +104,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
                         //更新医嘱项目表
                         ExecMedItem(query, model, med.ItemNo);
                         //保存执行费用
-                        SaveExpandItmeCharge(query, model, StrHelepr.Obj2StrTrim(med.RecordId));
+                        SaveExpandItemCharge(query, model, StrHelepr.Obj2StrTrim(med.RecordId));
                     }
 
                     // Infusion reversal runs only when the first matched item's UsageNo is "8001".
@@ -220,7 +220,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
         /// </summary>
         /// <param name="query"></param>
         /// <param name="model"></param>
-        static void ExecMedExpanItem(Sql query, ExecDTO model, int recorId)
+        static void ExecMedExpanItem(Sql query, ExecDTO model, int recordId)
         {
             // Site "0000" is the site used for this parameter. Any value other than "1", including
             // the empty string returned on a lookup error, means no check stamp is written.
@@ -286,7 +286,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
             }
             query.ParamByName("ExecQty").SetString(model.ExecQty);
             query.ParamByName("InvNo").SetString(model.ExecLoc);
-            query.ParamByName("RecordId").SetString(recorId);
+            query.ParamByName("RecordId").SetString(recordId);
             query.ExecuteNonQuery();
         }
 
@@ -296,7 +296,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
         /// </summary>
         /// <param name="query"></param>
         /// <param name="model"></param>
-        static void ExecMedExpanOrder(Sql query, ExecDTO model, int recorId)
+        static void ExecMedExpanOrder(Sql query, ExecDTO model, int recordId)
         {
             // ExecTime takes the executor's supplied time. ExecLocName is looked up from ExecLoc
             // on the server, so the two columns always change together.
@@ -315,7 +315,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
             query.ParamByName("UpdateUser").SetString(model.ExecuteUserId1);
             query.ParamByName("ExecTime").SetDateTime(model.ExecuteTime);
             query.ParamByName("ExecLoc").SetString(model.ExecLoc);
-            query.ParamByName("RecordId").SetString(recorId);
+            query.ParamByName("RecordId").SetString(recordId);
             query.ExecuteNonQuery();
         }
 
@@ -772,7 +772,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
         /// <param name="query"></param>
         /// <param name="model"></param>
         /// <param name="recordId"></param>
-        public static bool SaveExpandItmeCharge(Sql query,ExecDTO model, string recordId)
+        public static bool SaveExpandItemCharge(Sql query,ExecDTO model, string recordId)
         {
             // The patient, order and item data for the record come from the inpatient view. A
             // record with no matching inpatient row throws and aborts the charge save.
@@ -786,7 +786,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
             // Order charges are looked up by the record's ItemNo, while material charges are
             // looked up by the RecordId itself.
             DataTable selectTable = GetMedItemCharge(query, itemNo);
-            DataTable medMateial = GetMedMaterial(query, recordId);
+            DataTable medMaterial = GetMedMaterial(query, recordId);
 
 
                 // Each FeeItemCode is charged at most once per record. A code that appears as both
@@ -794,7 +794,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
                 IList<string> itemChargeCodes = new List<string>();
 
                 var chargeSelects =selectTable.Rows.Cast<DataRow>().ToList();
-                var medMaterialTable = medMateial.Rows.Cast<DataRow>().ToList();
+                var medMaterialTable = medMaterial.Rows.Cast<DataRow>().ToList();
                 // This scope uses TransactionScopeOption.Required by default. When it is called
                 // from ExecExpandMeditem it joins the outer five-minute transaction, so completing
                 // it here commits nothing until the outer scope also completes.
@@ -803,13 +803,13 @@ namespace IxviTra.Adapter.BizComponent.RAS
                     //{判断药品费用}
                     foreach (DataRow row in chargeSelects)
                     {
-                        string itemChageCode = StrHelepr.Obj2StrTrim(row["FeeItemCode"]);
-                        if (!itemChargeCodes.Contains(itemChageCode))
+                        string itemChargeCode = StrHelepr.Obj2StrTrim(row["FeeItemCode"]);
+                        if (!itemChargeCodes.Contains(itemChargeCode))
                         {
 
-                            itemChargeCodes.Add(itemChageCode);
+                            itemChargeCodes.Add(itemChargeCode);
                             //查询对象出检表
-                            var expandRow = medMaterialTable.FirstOrDefault(n => itemChageCode == StrHelepr.Obj2StrTrim(n["FeeItemCode"]));
+                            var expandRow = medMaterialTable.FirstOrDefault(n => itemChargeCode == StrHelepr.Obj2StrTrim(n["FeeItemCode"]));
                             AddMedItemExpandItemCharge(query, ptRow, row, expandRow, model.ExecuteUserId1);
                         }
 
@@ -819,13 +819,13 @@ namespace IxviTra.Adapter.BizComponent.RAS
                     {
 
                         //{取出物资项目编码}
-                        string itemChageCode = StrHelepr.Obj2StrTrim(expandRow["FeeItemCode"]);
+                        string itemChargeCode = StrHelepr.Obj2StrTrim(expandRow["FeeItemCode"]);
                         //检查是否出检的药品是不是已经收费
-                        if (!itemChargeCodes.Contains(itemChageCode))
+                        if (!itemChargeCodes.Contains(itemChargeCode))
                         {
-                            itemChargeCodes.Add(itemChageCode);
+                            itemChargeCodes.Add(itemChargeCode);
                             //查询对象出检表
-                            var row = chargeSelects.FirstOrDefault(n => itemChageCode == StrHelepr.Obj2StrTrim(n["FeeItemCode"]));
+                            var row = chargeSelects.FirstOrDefault(n => itemChargeCode == StrHelepr.Obj2StrTrim(n["FeeItemCode"]));
                             AddMedItemExpandItemCharge(query, ptRow, row, expandRow, model.ExecuteUserId1);
                         }
                     }
@@ -842,7 +842,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
         /// Either charge row may be null, but the callers never pass both as null. The side that is
         /// missing gets empty strings and a null quantity.
         /// </summary>
-        private static bool AddMedItemExpandItemCharge(Sql query, DataRow ptRow, DataRow itemChargeRow, DataRow expandItemCharteRow, string empNo)
+        private static bool AddMedItemExpandItemCharge(Sql query, DataRow ptRow, DataRow itemChargeRow, DataRow expandItemChargeRow, string empNo)
           {
             string sql = @"
                          INSERT HealthCare.dbo.MedItemExpandChange
@@ -941,13 +941,13 @@ namespace IxviTra.Adapter.BizComponent.RAS
                 query.ParamByName("ItemChargeNum").SetDecimal(DBNull.Value);
                 query.ParamByName("ItemChargeIsSelf").SetString("");
             }
-            if (expandItemCharteRow != null)
+            if (expandItemChargeRow != null)
             {
-                query.ParamByName("ExpandItemChargeID").SetString(expandItemCharteRow["ChargeId"]);
-                query.ParamByName("ExpandItemChargeCode").SetString(expandItemCharteRow["FeeItemCode"]);
-                query.ParamByName("ExpandItemChargeName").SetString(expandItemCharteRow["FeeItemName"]);
-                query.ParamByName("ExpandItemNum").SetDecimal(expandItemCharteRow["number"]);
-                query.ParamByName("ExpandItemIsSelf").SetString(expandItemCharteRow["IsSelf"]);
+                query.ParamByName("ExpandItemChargeID").SetString(expandItemChargeRow["ChargeId"]);
+                query.ParamByName("ExpandItemChargeCode").SetString(expandItemChargeRow["FeeItemCode"]);
+                query.ParamByName("ExpandItemChargeName").SetString(expandItemChargeRow["FeeItemName"]);
+                query.ParamByName("ExpandItemNum").SetDecimal(expandItemChargeRow["number"]);
+                query.ParamByName("ExpandItemIsSelf").SetString(expandItemChargeRow["IsSelf"]);
             }
             else
             {
@@ -959,7 +959,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
             }
             // VisitNo and OrderType are taken from the material row when there is one, otherwise
             // from the patient row. Both queries return these two columns.
-            DataRow visitRow = expandItemCharteRow ?? ptRow;
+            DataRow visitRow = expandItemChargeRow ?? ptRow;
             query.ParamByName("UpdateUser").SetString(empNo);
             query.ParamByName("VisitNo").SetString(visitRow["VisitNo"]);
             // IsDrug is true only for OrderType "2".

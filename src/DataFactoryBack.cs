@@ -70,7 +70,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
                         ExecMedExpanOrder(ctx, model, eli.RecordId);//更改MedExpanOrder
                         ExecMedOrder(ctx, model, eli.OrderNo);//更改MedOrder
                         ExecMedItem(ctx, model, eli.ItemNo);//更改MedItem
-                        SaveExpandItmeCharge(ctx, model, StrHelepr.Obj2StrTrim(eli.RecordId));
+                        SaveExpandItemCharge(ctx, model, StrHelepr.Obj2StrTrim(eli.RecordId));
                     }
 
                     // Only the first matched row's usage code decides the follow-up expansion, so
@@ -190,8 +190,8 @@ namespace IxviTra.Adapter.BizComponent.RAS
         /// </summary>
         /// <param name="ctx"></param>
         /// <param name="model"></param>
-        /// <param name="recorId"></param>
-        private static void ExecMedExpanItem(Database ctx, ExecDTO model, int recorId)
+        /// <param name="recordId"></param>
+        private static void ExecMedExpanItem(Database ctx, ExecDTO model, int recordId)
         {
             // The {0} slot is either empty or a complete check-field fragment ending in a comma.
             // The fragment must keep that trailing comma, because UpdateUser follows it directly.
@@ -262,7 +262,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
             // @InvNo is not referenced in the SQL text. It is bound but has no effect on the
             // update.
             SqlDataAccess.DBAddInParameter(ctx, edbCmd, "@InvNo", DbType.String, model.ExecLoc);
-            SqlDataAccess.DBAddInParameter(ctx, edbCmd, "@RecordId", DbType.String, recorId);
+            SqlDataAccess.DBAddInParameter(ctx, edbCmd, "@RecordId", DbType.String, recordId);
             SqlDataAccess.DBExecuteNonQuery(ctx, edbCmd);
         }
         /// <summary>
@@ -270,8 +270,8 @@ namespace IxviTra.Adapter.BizComponent.RAS
         /// </summary>
         /// <param name="ctx"></param>
         /// <param name="model"></param>
-        /// <param name="recorId"></param>
-        private static void ExecMedExpanOrder(Database ctx, ExecDTO model, int recorId)
+        /// <param name="recordId"></param>
+        private static void ExecMedExpanOrder(Database ctx, ExecDTO model, int recordId)
         {
             string eosql = @"
                        UPDATE   HealthCare.dbo.MedExpanOrder  --WITH (ROWLOCK)
@@ -287,7 +287,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
             SqlDataAccess.AddInParameter(ctx, eosdbcmd, "@UpdateUser", DbType.String, model.ExecuteUserId1);
             SqlDataAccess.AddInParameter(ctx, eosdbcmd, "@ExecTime", DbType.DateTime, model.ExecuteTime);
             SqlDataAccess.AddInParameter(ctx, eosdbcmd, "@ExecLoc", DbType.String, model.ExecLoc);
-            SqlDataAccess.AddInParameter(ctx, eosdbcmd, "@RecordId", DbType.String, recorId);
+            SqlDataAccess.AddInParameter(ctx, eosdbcmd, "@RecordId", DbType.String, recordId);
             SqlDataAccess.ExecuteNonQuery(ctx, eosdbcmd);
         }
         /// <summary>
@@ -506,7 +506,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
         /// charges and the expansion materials yields a single row that carries both sides. A code
         /// found on only one side gets a row with the other side left blank.
         /// </summary>
-        public static bool SaveExpandItmeCharge(Database ctx, ExecDTO model, string recordId)
+        public static bool SaveExpandItemCharge(Database ctx, ExecDTO model, string recordId)
         {
             //计费数据基础数据
             DataTable ptdataTable = GetPtDataByRecordId(ctx, recordId);
@@ -528,7 +528,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
             IList<string> itemCodeList = new List<string>();
 
             List<DataRow> medItemChargeRows = medItemChargeList.Rows.Cast<DataRow>().ToList();
-            List<DataRow> expandItemCharteRows = medMaterials.Rows.Cast<DataRow>().ToList();
+            List<DataRow> expandItemChargeRows = medMaterials.Rows.Cast<DataRow>().ToList();
 
             // This scope joins the caller's ambient transaction when there is one, so these
             // inserts commit or roll back together with the status updates.
@@ -537,29 +537,29 @@ namespace IxviTra.Adapter.BizComponent.RAS
                 foreach (DataRow row in medItemChargeRows)
                 {
                     var itemChargeRow = row;
-                    var itemChageCode = StrHelepr.Obj2StrTrim(itemChargeRow["FeeItemCode"]);
+                    var itemChargeCode = StrHelepr.Obj2StrTrim(itemChargeRow["FeeItemCode"]);
                     // itemCodeList spans both loops. It stops a code that repeats on one side, or
                     // that appears on both sides, from being inserted twice.
-                    if (!itemCodeList.Contains(itemChageCode))
+                    if (!itemCodeList.Contains(itemChargeCode))
                     {
-                        itemCodeList.Add(itemChageCode);
+                        itemCodeList.Add(itemChargeCode);
                         // When a code has several material rows, only the first one is paired with
                         // the order charge.
-                        var expandItemCharteRow = expandItemCharteRows.FirstOrDefault(n => itemChageCode == StrHelepr.Obj2StrTrim(n["FeeItemCode"]));
-                        AddMedItemExpandItemCharge(ctx, ptRow, itemChargeRow, expandItemCharteRow, model.ExecuteUserId1);
+                        var expandItemChargeRow = expandItemChargeRows.FirstOrDefault(n => itemChargeCode == StrHelepr.Obj2StrTrim(n["FeeItemCode"]));
+                        AddMedItemExpandItemCharge(ctx, ptRow, itemChargeRow, expandItemChargeRow, model.ExecuteUserId1);
                     }
                 }
 
                 // The second pass adds material codes that have no matching order charge. In that
                 // case itemChargeRow is null.
-                foreach (DataRow expandItemCharteRow in expandItemCharteRows)
+                foreach (DataRow expandItemChargeRow in expandItemChargeRows)
                 {
-                    var itemChageCode = StrHelepr.Obj2StrTrim(expandItemCharteRow["FeeItemCode"]);
-                    if (!itemCodeList.Contains(itemChageCode))
+                    var itemChargeCode = StrHelepr.Obj2StrTrim(expandItemChargeRow["FeeItemCode"]);
+                    if (!itemCodeList.Contains(itemChargeCode))
                     {
-                        itemCodeList.Add(itemChageCode);
-                        var itemChargeRow = medItemChargeRows.FirstOrDefault(n => itemChageCode == StrHelepr.Obj2StrTrim(n["FeeItemCode"]));//临嘱项目
-                        AddMedItemExpandItemCharge(ctx, ptRow, itemChargeRow, expandItemCharteRow, model.ExecuteUserId1);
+                        itemCodeList.Add(itemChargeCode);
+                        var itemChargeRow = medItemChargeRows.FirstOrDefault(n => itemChargeCode == StrHelepr.Obj2StrTrim(n["FeeItemCode"]));//临嘱项目
+                        AddMedItemExpandItemCharge(ctx, ptRow, itemChargeRow, expandItemChargeRow, model.ExecuteUserId1);
                     }
                 }
 
@@ -570,7 +570,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
         }
 
 
-        private static bool AddMedItemExpandItemCharge(Database ctx, DataRow ptRow, DataRow itemChargeRow, DataRow expandItemCharteRow, String empNo)
+        private static bool AddMedItemExpandItemCharge(Database ctx, DataRow ptRow, DataRow itemChargeRow, DataRow expandItemChargeRow, String empNo)
         {
             string sql = @"
                          INSERT HealthCare.dbo.MedItemExpandChange
@@ -672,13 +672,13 @@ namespace IxviTra.Adapter.BizComponent.RAS
                 SqlDataAccess.AddInParameter(ctx, dbcmd, "@ItemChargeNum", DbType.Decimal, DBNull.Value);
                 SqlDataAccess.AddInParameter(ctx, dbcmd, "@ItemChargeIsSelf", DbType.AnsiString, "");
             }
-            if (expandItemCharteRow != null)
+            if (expandItemChargeRow != null)
             {
-                SqlDataAccess.AddInParameter(ctx, dbcmd, "@ExpandItemChargeID", DbType.AnsiString, expandItemCharteRow["ChargeId"]);
-                SqlDataAccess.AddInParameter(ctx, dbcmd, "@ExpandItemChargeCode", DbType.AnsiString, expandItemCharteRow["FeeItemCode"]);
-                SqlDataAccess.AddInParameter(ctx, dbcmd, "@ExpandItemChargeName", DbType.AnsiString, expandItemCharteRow["FeeItemName"]);
-                SqlDataAccess.AddInParameter(ctx, dbcmd, "@ExpandItemNum", DbType.Decimal, expandItemCharteRow["number"]);
-                SqlDataAccess.AddInParameter(ctx, dbcmd, "@ExpandItemIsSelf", DbType.AnsiString, expandItemCharteRow["IsSelf"]);
+                SqlDataAccess.AddInParameter(ctx, dbcmd, "@ExpandItemChargeID", DbType.AnsiString, expandItemChargeRow["ChargeId"]);
+                SqlDataAccess.AddInParameter(ctx, dbcmd, "@ExpandItemChargeCode", DbType.AnsiString, expandItemChargeRow["FeeItemCode"]);
+                SqlDataAccess.AddInParameter(ctx, dbcmd, "@ExpandItemChargeName", DbType.AnsiString, expandItemChargeRow["FeeItemName"]);
+                SqlDataAccess.AddInParameter(ctx, dbcmd, "@ExpandItemNum", DbType.Decimal, expandItemChargeRow["number"]);
+                SqlDataAccess.AddInParameter(ctx, dbcmd, "@ExpandItemIsSelf", DbType.AnsiString, expandItemChargeRow["IsSelf"]);
             }
             else
             {
@@ -692,7 +692,7 @@ namespace IxviTra.Adapter.BizComponent.RAS
             }
             // Visit number and drug flag come from the material row when there is one, otherwise
             // from the patient row. Both row shapes must carry VisitNo and OrderType columns.
-            DataRow visitRow = expandItemCharteRow ?? ptRow;
+            DataRow visitRow = expandItemChargeRow ?? ptRow;
             SqlDataAccess.AddInParameter(ctx, dbcmd, "@UpdateUser", DbType.AnsiString, empNo);
             SqlDataAccess.AddInParameter(ctx, dbcmd, "@VisitNo", DbType.AnsiString, visitRow["VisitNo"]);
             // IsDrug is true only when OrderType trims to exactly "2".
