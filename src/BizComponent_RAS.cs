@@ -218,9 +218,9 @@ namespace IxviTra.Adapter.BizComponent.RAS
                                 // 120 and Diastolic 80. "120" or "120/80/1" is rejected.
                                 if (checkValue.Split('/').Length != 2)
                                     throw new Exception("消息内容不符规范：传入的降温/血压数据不满足降温、血压数据格式【xx/yy】要求。");
-                                string[] temparaturetAndBP = checkValue.Split('/');
-                                 vital.Systolic = Convert.ToDecimal(temparaturetAndBP[0]);
-                                 vital.Diastolic = Convert.ToDecimal(temparaturetAndBP[1]);
+                                string[] systolicAndDiastolic = checkValue.Split('/');
+                                 vital.Systolic = Convert.ToDecimal(systolicAndDiastolic[0]);
+                                 vital.Diastolic = Convert.ToDecimal(systolicAndDiastolic[1]);
                                  break;
                             }
                         case "5"://入量(Input)
@@ -254,9 +254,9 @@ namespace IxviTra.Adapter.BizComponent.RAS
                                 // set by identifier "1".
                                 if (checkValue.Split('/').Length != 2)
                                     throw new Exception("消息内容不符规范：传入的降温/血压数据不满足降温、血压数据格式【xx/yy】要求。");
-                                string[] temparaturetAndCooling = checkValue.Split('/');
-                                vital.Temperature = Convert.ToDecimal(temparaturetAndCooling[0]);
-                                vital.TempAfterCooling = Convert.ToDecimal(temparaturetAndCooling[1]);
+                                string[] temperatureAndCooling = checkValue.Split('/');
+                                vital.Temperature = Convert.ToDecimal(temperatureAndCooling[0]);
+                                vital.TempAfterCooling = Convert.ToDecimal(temperatureAndCooling[1]);
                                 break;
                             }
                         case "8"://身高

@@ -138,8 +138,8 @@ namespace IxviTra.Adapter.BizComponent.RAS
                         // '101','102'. meds is non-empty here because of the Any() check, so the
                         // list is never empty.
                         List<string> recordIds = meds.Select(n => string.Format("'{0}'", n.RecordId)).ToList<string>();
-                        string pram = string.Join(",", recordIds);
-                        sql2 = string.Format(sql2, pram);
+                        string recordIdList = string.Join(",", recordIds);
+                        sql2 = string.Format(sql2, recordIdList);
                         query.Command.Clear();
                         query.Command.Add(sql2);
                         DataTable dtInfo = query.ExecuteQuery();
